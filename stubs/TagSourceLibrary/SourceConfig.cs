@@ -24,7 +24,8 @@ namespace TagSourceLibrary.Config
             ConfigPath = configPath;
             _iniPath = Path.Combine(configPath, iniFileName);
             _sectionName = sectionName;
-            // Only a line that starts with ';' is a comment: values such as node ids hold ';'.
+            // Plain Key=Value lines, and only a line that starts with ';' is a comment: node ids hold ';'.
+            _parser.Parser.Configuration.AssigmentSpacer = "";
             _parser.Parser.Configuration.CommentRegex = new System.Text.RegularExpressions.Regex("^;(.*)");
         }
         #endregion
