@@ -61,7 +61,7 @@ namespace TagSourceLibrary.Config
             IniData data = Read();
             data.Sections.AddSection(_sectionName);
             data[_sectionName][key] = value;
-            _parser.WriteFile(_iniPath, data);
+            _parser.WriteFile(_iniPath, data, new System.Text.UTF8Encoding(false));
         }
 
         public void WriteSetting(string key, int value)
