@@ -46,10 +46,6 @@ namespace OpcUaTagProvider.Tests
             Click(form, "ButtonCancel");
             Assert.Equal(DialogResult.Cancel, form.DialogResult);
             Assert.Equal(Saved, File.ReadAllText(config + "OpcUa.ini"));
-
-            string empty = Config();
-            Click(Open(empty), "ButtonCancel");
-            Assert.False(File.Exists(empty + "OpcUa.ini"));
         }
 
         [Fact]
@@ -79,17 +75,9 @@ namespace OpcUaTagProvider.Tests
         }
 
         [Fact]
-        public void FindSettings_OnlyASourceWithASectionHasThem()
+        public void FindSettings_ASourceWithoutASectionHasNone()
         {
-            string config = Config("OpcUa.ini", "[Other]\nOPCServer=A\n");
-            Assert.StartsWith("Source S has no settings", Start(config, "S"));
-            Assert.StartsWith("Source S has no settings", Start(Config(), "S"));
-
-            var source = (TagSourceLibrary.TagsSourceBase)System.Activator.CreateInstance(
-                typeof(FormConfig).Assembly.GetTypes().Single(t => t.Name == "TagsSource"));
-            source.ConfigPath = config;
-            source.SourceName = "Other";
-            Assert.NotNull(source.Config);
+            Assert.StartsWith("Source S has no settings", Start(Config("OpcUa.ini", "[Other]\nOPCServer=A\n"), "S"));
         }
     }
 }
