@@ -112,7 +112,7 @@ namespace Opc.Ua.Client
         private bool IsTrusted(byte[] certificate)
         {
             string store = _configuration.SecurityConfiguration.TrustedPeerCertificates.StorePath;
-            if (string.IsNullOrEmpty(store) || !Directory.Exists(store))
+            if (!Directory.Exists(store))
             {
                 return false;
             }
@@ -232,15 +232,16 @@ namespace Opc.Ua.Client
                 return null;
             }
             Type type = Type.GetType("System." + value["type"]);
+            Func<object, object> convert = x => x == null ? null : Convert.ChangeType(x, type, CultureInfo.InvariantCulture);
             if (!(bool)value["array"])
             {
-                return Convert.ChangeType(value["value"], type, CultureInfo.InvariantCulture);
+                return convert(value["value"]);
             }
             var elements = (object[])value["value"];
             Array array = Array.CreateInstance(type, elements.Length);
             for (int i = 0; i < elements.Length; i++)
             {
-                array.SetValue(elements[i] == null ? null : Convert.ChangeType(elements[i], type, CultureInfo.InvariantCulture), i);
+                array.SetValue(convert(elements[i]), i);
             }
             return array;
         }
