@@ -111,9 +111,9 @@ namespace OpcUaTagProvider
             // 
             this.publishRateField.Location = new System.Drawing.Point(111, 52);
             this.publishRateField.Maximum = new decimal(new int[] {
-            -1,
-            -1,
-            -1,
+            2147483647,
+            0,
+            0,
             0});
             this.publishRateField.Name = "publishRateField";
             this.publishRateField.Size = new System.Drawing.Size(250, 20);

@@ -30,10 +30,10 @@ namespace OpcUaTagProvider
         {
             try
             {
-                // A setting stays at this default only if its saved value equals the control's
-                // starting value, because no change event fires then.
+                // Each default equals its control's starting value, because no change event fires
+                // when the saved value equals it.
                 _groupSize = 0;
-                _publishRate = 1000;
+                _publishRate = 0;
                 _server = "";
                 _browsePath = "";
                 _nodeId = "";
@@ -89,9 +89,10 @@ namespace OpcUaTagProvider
             {
                 comboBoxServers.Items.Add(serv);
             }
-            // FindString picks the first item starting with the saved name, ignoring case. It
-            // returns -1 when none matches, which clears the selection and sets _server to "".
-            comboBoxServers.SelectedIndex = comboBoxServers.FindString(_config.Server);
+            // FindStringExact picks the item equal to the saved name, ignoring case; with no saved
+            // name, FindString picks the first item. -1, when none matches, clears the selection
+            // and sets _server to "".
+            comboBoxServers.SelectedIndex = _config.Server.Length > 0 ? comboBoxServers.FindStringExact(_config.Server) : comboBoxServers.FindString("");
         }
 
         private void FormConfig_Load(object sender, EventArgs e)
@@ -128,9 +129,8 @@ namespace OpcUaTagProvider
 
         private void publishRateField_Changed(object sender, EventArgs e)
         {
-            // Rounds to a whole number and writes it back. Values above Int32.MaxValue throw
-            // OverflowException. Setting an equal value raises no further ValueChanged, so this
-            // does not loop.
+            // Rounds to a whole number and writes it back. The designer's Maximum keeps it within
+            // Int32. Setting an equal value raises no further ValueChanged, so this does not loop.
             _publishRate = Convert.ToInt32(publishRateField.Value);
             publishRateField.Value = _publishRate;
             publishRateField.Update();
@@ -145,7 +145,11 @@ namespace OpcUaTagProvider
         private void buttonRootNodeOrView_Click(object sender, EventArgs e)
         {
             string config = _config.ConfigPath;
-            // Requires a selected server, since SelectedItem is null when none is chosen.
+            // Browsing needs a server, and SelectedItem is null when none is chosen.
+            if (comboBoxServers.SelectedItem == null)
+            {
+                return;
+            }
             string server = comboBoxServers.SelectedItem.ToString();
 
             // The native dialog writes into these buffers, so their capacity caps the returned

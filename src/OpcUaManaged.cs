@@ -21,6 +21,8 @@ namespace OpcUaTagProvider
         private static bool autoAccept;
         const int ReconnectPeriod = 10;
         private SessionReconnectHandler reconnectHandler;
+        // The nodes from the root down to the one being browsed
+        private HashSet<NodeId> parentNodes = new HashSet<NodeId>();
 
 
         /// <summary>
@@ -198,20 +200,24 @@ namespace OpcUaTagProvider
             session.KeepAlive += Client_KeepAlive;
 
             //Start to Browse the Opc UA Server
-            if (nodeId != null && nodeId.Length > 0)
+            try
             {
-                // The cast parses the stored text form of the node id, e.g. "ns=2;s=Line1". With
-                // no node id, browsing starts at the Objects folder.
-                RecursiveBrowse(browsePath, (NodeId)nodeId);
+                if (nodeId != null && nodeId.Length > 0)
+                {
+                    // The cast parses the stored text form of the node id, e.g. "ns=2;s=Line1". With
+                    // no node id, browsing starts at the Objects folder.
+                    RecursiveBrowse(browsePath, (NodeId)nodeId);
+                }
+                else
+                {
+                    RecursiveBrowse(browsePath, null);
+                }
             }
-            else
+            finally
             {
-                RecursiveBrowse(browsePath, null);
+                // Close the session and disconnect from your OPC UA server
+                session.Close();
             }
-                     
-
-            // Close the session and disconnect from your OPC UA server
-            session.Close();
             return true;
         }
    
@@ -238,8 +244,8 @@ namespace OpcUaTagProvider
             {
                 references = session.FetchReferences(nodeId);
                 // Follows forward hierarchical references, including subtypes, of the listed node
-                // classes. 0 sets no client limit on results, and only the first result set is
-                // read.
+                // classes. 0 sets no client limit on results; a server that still splits them
+                // returns a continuation point for the rest.
                 session.Browse(
                  null,
                  null,
@@ -251,9 +257,22 @@ namespace OpcUaTagProvider
                  (uint)(NodeClass.DataType | NodeClass.Method | NodeClass.Object | NodeClass.ObjectType | NodeClass.Variable | NodeClass.VariableType | NodeClass.View),
                  out continuationPoint,
                  out references);
+                while (continuationPoint != null)
+                {
+                    ReferenceDescriptionCollection nextReferences;
+                    session.BrowseNext(null, false, continuationPoint, out continuationPoint, out nextReferences);
+                    references.AddRange(nextReferences);
+                }
             }
             catch (Exception err) {
                 // A browse failure drops this node and its whole subtree without any error.
+                return;
+            }
+
+            // A node that is already among its parents closes a cycle of references: it is not
+            // browsed again.
+            if (!parentNodes.Add(nodeId))
+            {
                 return;
             }
 
@@ -328,6 +347,7 @@ namespace OpcUaTagProvider
                     RecursiveBrowse(name, ExpandedNodeId.ToNodeId(rd.NodeId, session.NamespaceUris));
                 }
             }
+            parentNodes.Remove(nodeId);
         }
 
         //If the certificate is untrusted, accept it only when autoAccept is set

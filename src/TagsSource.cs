@@ -74,7 +74,7 @@ namespace OpcUaTagProvider
                     foreach (var item in uaBrowser.Items)
                     {
                         // Replace invalid characters to create the tag name
-                        string pattern = "[^\\w*|\\d*|\\.|\\[|\\]]";
+                        string pattern = "[^\\w\\d\\.\\[\\]]";
                         string replacement = "";
                         var rgx = new Regex(pattern);
                         string result = rgx.Replace(item.Item1, replacement);

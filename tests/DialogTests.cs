@@ -35,6 +35,16 @@ namespace OpcUaTagProvider.Tests
             Assert.Equal(DialogResult.OK, form.DialogResult);
             Assert.Equal(new[] { "[S]", "OPCServer=A", "OPCUAPublishRate=750", "BrowsePath=/1:Plant", "NodeId=ns=1;s=Plant", "OPCUAGroupSize=5" },
                 File.ReadAllLines(config + "OpcUa.ini").Where(l => l.Length > 0));
+
+            // The saved server is found by its whole name; a typed rate is kept within Int32.
+            config = Config("Line10.uas", "", "OpcUa.ini", "[S]\nOPCServer=Line1\n");
+            form = Open(config);
+            Assert.Null(Control<ComboBox>(form, "comboBoxServers").SelectedItem);
+            var publishRate = Control<NumericUpDown>(form, "publishRateField");
+            publishRate.Text = "3000000000";
+            publishRate.UpButton();
+            Click(form, "buttonOK");
+            Assert.Contains("OPCUAPublishRate=2147483647", File.ReadAllLines(config + "OpcUa.ini"));
         }
 
         [Fact]
@@ -63,6 +73,11 @@ namespace OpcUaTagProvider.Tests
         [Fact]
         public void PickRootNode_ShowsThePathAndOkSavesIt()
         {
+            // With no server to browse, the button does nothing.
+            FormConfig noServer = Open(Config());
+            Click(noServer, "buttonRootNodeOrView");
+            Assert.Equal("", Control<TextBox>(noServer, "textBoxRootNodeOrView").Text);
+
             string config = Config("A.uas", "", "OpcUa.ini", "[S]\nOPCServer=A\n");
             FormConfig form = Open(config);
             Answer("/1:Plant/1:Line1\nns=1;s=Plant.Line1\n");

@@ -78,6 +78,7 @@ namespace OpcUaTagProvider.Tests
 
     /// <summary>
     /// node-opcua's server (stubs/Opc.Ua/server.js) with its own nodes, on a free port of this machine.
+    /// It sends at most four references a reply, and Other/Back organizes Other, a cycle.
     /// </summary>
     public sealed class Server : IDisposable
     {
@@ -90,8 +91,8 @@ namespace OpcUaTagProvider.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             string directory = typeof(Opc.Ua.Client.Session).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single().Value;
-            _node = Process.Start(new ProcessStartInfo("node", "server.js " + port + " --user operator:secret"
-                + " Plant/Temp=Double Plant/Counts=Int32[3] Plant/Running=Boolean Plant/Name=String Plant/Small=UInt16 Plant/Big=Int64 Other/When=DateTime")
+            _node = Process.Start(new ProcessStartInfo("node", "server.js " + port + " --user operator:secret --references 4"
+                + " Plant/Temp=Double Plant/Counts=Int32[3] Plant/Running=Boolean Plant/Name=String Plant/Small=UInt16 Plant/Big=Int64 Other/When=DateTime Other/Back>Other")
             {
                 WorkingDirectory = directory,
                 UseShellExecute = false,

@@ -33,6 +33,7 @@ namespace OpcUaTagProvider.Tests
             Assert.Contains("Plant.Big\tString\t0\tOPCUA://S/ns=1;s=Plant.Big", tags);
             Assert.Contains("Other.When\tString\t0\tOPCUA://S/ns=1;s=Other.When", tags);
             Assert.Contains("Server.NamespaceArray\tString\t2\tOPCUA://S/i=2255", tags);
+            Assert.DoesNotContain(tags, tag => tag.StartsWith("Other.Back."));
         }
 
         [Fact]

@@ -168,20 +168,25 @@ namespace Opc.Ua.Client
 
         #region Services
         /// <summary>
-        /// All the references of a node, both ways.
+        /// All the references of a node, both ways, over as many replies as the server takes.
         /// </summary>
         public ReferenceDescriptionCollection FetchReferences(NodeId nodeId)
         {
             byte[] continuationPoint;
-            ReferenceDescriptionCollection references;
+            ReferenceDescriptionCollection references, more;
             Browse(null, null, nodeId, 0u, BrowseDirection.Both, ReferenceTypeIds.References, true, 0u, out continuationPoint, out references);
+            while (continuationPoint != null)
+            {
+                BrowseNext(null, false, continuationPoint, out continuationPoint, out more);
+                references.AddRange(more);
+            }
             return references;
         }
 
         public void Browse(object requestHeader, object view, NodeId nodeToBrowse, uint maxResultsToReturn, BrowseDirection browseDirection,
             NodeId referenceTypeId, bool includeSubtypes, uint nodeClassMask, out byte[] continuationPoint, out ReferenceDescriptionCollection references)
         {
-            var answer = Call(new
+            References(Call(new
             {
                 op = "browse",
                 node = nodeToBrowse.ToString(),
@@ -190,7 +195,21 @@ namespace Opc.Ua.Client
                 type = referenceTypeId.ToString(),
                 subtypes = includeSubtypes,
                 mask = nodeClassMask
-            });
+            }), out continuationPoint, out references);
+        }
+
+        /// <summary>
+        /// The references that a continuation point holds back, and the point for any left after them.
+        /// </summary>
+        public void BrowseNext(object requestHeader, bool releaseContinuationPoint, byte[] continuationPoint,
+            out byte[] revisedContinuationPoint, out ReferenceDescriptionCollection references)
+        {
+            References(Call(new { op = "browseNext", release = releaseContinuationPoint, continuation = Convert.ToBase64String(continuationPoint) }),
+                out revisedContinuationPoint, out references);
+        }
+
+        private static void References(Dictionary<string, object> answer, out byte[] continuationPoint, out ReferenceDescriptionCollection references)
+        {
             continuationPoint = answer["continuation"] == null ? null : Convert.FromBase64String((string)answer["continuation"]);
             references = new ReferenceDescriptionCollection();
             foreach (Dictionary<string, object> reference in (object[])answer["references"])

@@ -234,6 +234,16 @@ namespace Opc.Ua
         {
             return _text;
         }
+
+        public override bool Equals(object obj)
+        {
+            return obj is NodeId && ((NodeId)obj)._text == _text;
+        }
+
+        public override int GetHashCode()
+        {
+            return _text.GetHashCode();
+        }
     }
 
     public class ExpandedNodeId : NodeId

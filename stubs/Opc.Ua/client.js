@@ -35,6 +35,14 @@ function value(dataValue) {
     };
 }
 
+function references(result) {
+    if (result.statusCode.isNotGood()) throw new Error(result.statusCode.toString());
+    return {
+        continuation: result.continuationPoint ? result.continuationPoint.toString("base64") : null,
+        references: (result.references || []).map((x) => ({ node: text(x.nodeId), name: x.browseName.name, nodeClass: x.nodeClass }))
+    };
+}
+
 const requests = {
     async connect(r) {
         client = opcua.OPCUAClient.create({
@@ -67,12 +75,14 @@ const requests = {
                 includeSubtypes: r.subtypes, nodeClassMask: r.mask, resultMask: 63
             }]
         }));
-        const result = response.results[0];
-        if (result.statusCode.isNotGood()) throw new Error(result.statusCode.toString());
-        return {
-            continuation: result.continuationPoint ? result.continuationPoint.toString("base64") : null,
-            references: (result.references || []).map((x) => ({ node: text(x.nodeId), name: x.browseName.name, nodeClass: x.nodeClass }))
-        };
+        return references(response.results[0]);
+    },
+    async browseNext(r) {
+        const response = await transaction(new opcua.BrowseNextRequest({
+            releaseContinuationPoints: r.release,
+            continuationPoints: [Buffer.from(r.continuation, "base64")]
+        }));
+        return references(response.results[0]);
     },
     async read(r) {
         const response = await transaction(new opcua.ReadRequest({
