@@ -8,15 +8,15 @@ const opcua = require("node-opcua");
 
 const [port, ...args] = process.argv.slice(2);
 const option = (name) => (args[0] === name ? args.splice(0, 2)[1] : null);
-const user = (option("--user") || "").split(":").slice(0, 2);
+const user = option("--user")?.split(":");
 const references = Number(option("--references"));
 const samples = { Boolean: true, String: "text", DateTime: new Date(), LocalizedText: "text", ByteString: Buffer.from("text") };
 
 (async () => {
     const server = new opcua.OPCUAServer({
         port: Number(port),
-        allowAnonymous: !user[0],
-        userManager: user[0] ? { isValidUser: (name, password) => name === user[0] && password === user[1] } : undefined,
+        allowAnonymous: !user,
+        userManager: user ? { isValidUser: (name, password) => name === user[0] && password === user[1] } : undefined,
         securityModes: [opcua.MessageSecurityMode.None, opcua.MessageSecurityMode.Sign, opcua.MessageSecurityMode.SignAndEncrypt],
         securityPolicies: [opcua.SecurityPolicy.None, opcua.SecurityPolicy.Basic256Sha256]
     });
