@@ -93,10 +93,10 @@ namespace OpcUaTagProvider
             // accepts them only if autoAccept is true, and this class never assigns autoAccept.
             config.SecurityConfiguration.AutoAcceptUntrustedCertificates = false;
 
-            config.SecurityConfiguration.ApplicationCertificate.StorePath = configPath + "";
+            config.SecurityConfiguration.ApplicationCertificate.StorePath = configPath;
            
 
-            String serverUrl = url.ToString().ToString();
+            String serverUrl = url.ToString();
 
             //Restore Endpoint
 

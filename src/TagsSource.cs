@@ -120,7 +120,7 @@ namespace OpcUaTagProvider
                         tag.TargetName=result;
 
                         //Add Tag Url
-                        tag.CommUrl = "OPCUA" + "://" + _config.SourceName + "/" + nodeAddress;
+                        tag.CommUrl = "OPCUA://" + _config.SourceName + "/" + nodeAddress;
 
                         // Add Tag to a List
                         _tags.Add(tag);
