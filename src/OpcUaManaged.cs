@@ -37,14 +37,14 @@ namespace OpcUaTagProvider
             StringBuilder url = new StringBuilder(1025);
             StringBuilder userName = new StringBuilder(1025);
             StringBuilder password = new StringBuilder(1025);
-            StringBuilder securityPolice = new StringBuilder(1025); 
+            StringBuilder securityPolicy = new StringBuilder(1025); 
             StringBuilder messageSecurity = new StringBuilder(1025);
             StringBuilder trustList = new StringBuilder(1025);
             StringBuilder issuerList = new StringBuilder(1025);
 
             try
             {
-                StudioOpcUa.LoadUaConfigServer(configPath, server, url, userName, password, securityPolice, messageSecurity, trustList, issuerList);
+                StudioOpcUa.LoadUaConfigServer(configPath, server, url, userName, password, securityPolicy, messageSecurity, trustList, issuerList);
             }
             catch (Exception e)
             {
@@ -146,9 +146,9 @@ namespace OpcUaTagProvider
             }
 
             //Seting Message Security Policy
-            if (securityPolice.ToString().Length > 0)
+            if (securityPolicy.ToString().Length > 0)
             {
-                endpointDescription.SecurityPolicyUri = securityPolice.ToString();
+                endpointDescription.SecurityPolicyUri = securityPolicy.ToString();
             }
             else
             {

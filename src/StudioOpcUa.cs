@@ -18,7 +18,7 @@ namespace OpcUaTagProvider
 
         [DllImport("StudioOpcUa.dll", CharSet = CharSet.Auto)]
         public static extern void LoadUaConfigServer([MarshalAs(UnmanagedType.LPWStr)]string config, [MarshalAs(UnmanagedType.LPWStr)]string server,
-            StringBuilder url, StringBuilder userName, StringBuilder password, StringBuilder securityPolice, StringBuilder messageSecurity, StringBuilder trustList, StringBuilder issuerList);
+            StringBuilder url, StringBuilder userName, StringBuilder password, StringBuilder securityPolicy, StringBuilder messageSecurity, StringBuilder trustList, StringBuilder issuerList);
         
         [DllImport("StudioOpcUa.dll", CharSet = CharSet.Auto)]
         public static extern void CreateUaConfigServer([MarshalAs(UnmanagedType.LPWStr)]string config);
