@@ -30,7 +30,7 @@ namespace OpcUaTagProvider
         /// settings, the client config or the session cannot be loaded. An empty or malformed URL
         /// throws from the Uri constructor instead.
         /// </summary>
-        public bool BrowseItemsAsync(string configPath, string server, string browsePath, string nodeId)
+        public bool BrowseItems(string configPath, string server, string browsePath, string nodeId)
         {
 
             // The native loader fills these buffers; 1025 characters is the most each can hold.

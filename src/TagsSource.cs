@@ -68,7 +68,7 @@ namespace OpcUaTagProvider
                 if (_config != null)
                 {
                     OpcUaManaged uaBrowser = new OpcUaManaged();
-                    uaBrowser.BrowseItemsAsync(_config.ConfigPath, _config.Server, _config.BrowsePath, _config.NodeId);
+                    uaBrowser.BrowseItems(_config.ConfigPath, _config.Server, _config.BrowsePath, _config.NodeId);
                     _tags = new List<Tag>();
 
                     foreach (var item in uaBrowser.Items)

@@ -52,15 +52,15 @@ namespace OpcUaTagProvider.Tests
             Assert.ThrowsAny<Exception>(() => Start(Config("OpcUa.ini", "[S]\nOPCServer=Line1\n"), "S"));
 
             string config = Config("Wrong.uas", "Url=" + _server.Url + "\nUserName=operator\nPassword=wrong\n");
-            Assert.False(new OpcUaManaged().BrowseItemsAsync(config, "Wrong", "", ""));
+            Assert.False(new OpcUaManaged().BrowseItems(config, "Wrong", "", ""));
 
             // Sign mode: the server's certificate is trusted only once it is in the trust list.
             config = Config("Signed.uas", Uas("MessageSecurity=2\nSecurityPolicy=http://opcfoundation.org/UA/SecurityPolicy#Basic256Sha256\n"));
-            Assert.False(new OpcUaManaged().BrowseItemsAsync(config, "Signed", "", ""));
+            Assert.False(new OpcUaManaged().BrowseItems(config, "Signed", "", ""));
             Directory.CreateDirectory(config + "TrustList");
             File.Copy(_server.Certificate, config + "TrustList/server.pem");
             var browser = new OpcUaManaged();
-            Assert.True(browser.BrowseItemsAsync(config, "Signed", "/1:Plant", "ns=1;s=Plant"));
+            Assert.True(browser.BrowseItems(config, "Signed", "/1:Plant", "ns=1;s=Plant"));
             Assert.Equal(6, browser.Items.Count);
         }
     }
