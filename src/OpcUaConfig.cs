@@ -23,7 +23,7 @@ namespace OpcUaTagProvider
         }
         #endregion
 
-        #region Public Propreties
+        #region Public Properties
 
         public string SourceName { get { return _sourceName; } }
 

@@ -132,7 +132,7 @@ namespace OpcUaTagProvider
             // Asks the stack to refresh this endpoint from the server before connecting.
             endpoint.UpdateBeforeConnect = true;
 
-            //Seting Message Security Mode
+            //Setting Message Security Mode
             if (messageSecurity.ToString().Length > 0)
             {
                 // The setting holds the numeric MessageSecurityMode value: 1 None, 2 Sign, 3
@@ -145,7 +145,7 @@ namespace OpcUaTagProvider
                 endpointDescription.SecurityMode = MessageSecurityMode.None;
             }
 
-            //Seting Message Security Policy
+            //Setting Message Security Policy
             if (securityPolicy.ToString().Length > 0)
             {
                 endpointDescription.SecurityPolicyUri = securityPolicy.ToString();
@@ -178,7 +178,7 @@ namespace OpcUaTagProvider
 
             }
 
-            // Upadte User Security Policy
+            // Update User Security Policy
             identityPolicy.SecurityPolicyUri = endpointDescription.SecurityPolicyUri;
             // The token policy and the identity share one PolicyId, taken from the security policy
             // URI, so the identity matches the policy added to the endpoint.
@@ -361,7 +361,7 @@ namespace OpcUaTagProvider
             }
         }
 
-        //This method will be called when the server kaeping alive
+        //This method will be called when the server keeps the session alive
         void Client_KeepAlive(Session sender, KeepAliveEventArgs e)
         {
             // Only one reconnect handler runs at a time. It retries every 10 s (10 * 1000 ms).
