@@ -92,7 +92,8 @@ namespace OpcUaTagProvider
             // FindStringExact picks the item equal to the saved name, ignoring case; with no saved
             // name, FindString picks the first item. -1, when none matches, clears the selection
             // and sets _server to "".
-            comboBoxServers.SelectedIndex = _config.Server.Length > 0 ? comboBoxServers.FindStringExact(_config.Server) : comboBoxServers.FindString("");
+            string savedServer = _config.Server;
+            comboBoxServers.SelectedIndex = savedServer.Length > 0 ? comboBoxServers.FindStringExact(savedServer) : comboBoxServers.FindString("");
         }
 
         private void FormConfig_Load(object sender, EventArgs e)
